@@ -39,6 +39,32 @@ public partial class PFAjaxRequest : System.Web.UI.Page, IRequiresSessionState
     }
 
     /// <summary>
+    /// Answers the request with the fragment that Mode names.
+    /// </summary>
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        switch (Request["Mode"])
+        {
+            case "FB_GetPatientsList":
+                FB_GetPatientsList(Request["FDate"], Request["Type"], Request["OPD"], Request["Dept"]);
+                break;
+            case "FB_GetFeedBacks":
+                FB_GetFeedBacks(Request["FDate"], Request["TDate"], Request["Type"], Request["Status"], Request["chkPending"], Request["chkCompleted"]);
+                break;
+        }
+    }
+
+    string GetGender(string code)
+    {
+        return new GenFunction().GetGender(code);
+    }
+
+    void RunScript(string script, bool addScriptTags)
+    {
+        ClientScript.RegisterStartupScript(GetType(), "RunScript", script, addScriptTags);
+    }
+
+    /// <summary>
     /// Builds one HTML fragment: a patient list chosen by Type ("I" current inpatients, "O"
     /// outpatients, "DP" discharged in a period, "D" discharge requested), followed by the feedback
     /// summary. FDate and TDate are read from the request, not from the parameters. An unknown Type
