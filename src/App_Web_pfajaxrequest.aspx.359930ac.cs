@@ -688,11 +688,11 @@ public partial class PFAjaxRequest : System.Web.UI.Page, System.Web.SessionState
             CancelFeedBack = CancelFeedBack + OPpending;
             OPpending = 0;
 
-            // The first two branches count the same thing, so with both boxes ticked the
-            // non-discharged cancelled count comes from the pending list only.
+            // With both boxes ticked the non-discharged cancelled count adds the rows from both
+            // lists, as the closed figure below does.
             if (chkCompleted == "Y" & chkPending == "Y" & Type == "I" == true)
             {
-                OPpending = PendingFeedBackALL.Select("[fb_CancStatus]='Y'  AND [fb_ClosedStatus]='N'  AND [rights]='true'").Count();
+                OPpending = CompletedFeedBack.Select("[fb_CancStatus]='Y' AND [fb_PendStatus]='N' AND [fb_ClosedStatus]='N'").Count() + PendingFeedBackALL.Select("[fb_CancStatus]='Y'  AND [fb_ClosedStatus]='N'  AND [rights]='true'").Count();
             }
             else if (chkPending == "Y" & Type == "I" == true)
             {
@@ -716,7 +716,7 @@ public partial class PFAjaxRequest : System.Web.UI.Page, System.Web.SessionState
             if (chkCompleted == "Y" & chkPending == "Y" & Type == "I" == true)
             {
                 // With both boxes ticked the closed count adds the non-discharged rows from both
-                // lists, unlike the cancelled figure above.
+                // lists, like the cancelled figure above.
                 OPpending = CompletedFeedBack.Select("[fb_ClosedStatus]='Y' AND [fb_PendStatus]='N'").Count() + PendingFeedBackALL.Select("[fb_ClosedStatus]='Y'  AND [rights]='true'").Count();
             }
             else if (chkPending == "Y" & Type == "I" == true)
