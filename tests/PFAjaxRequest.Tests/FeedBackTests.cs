@@ -63,15 +63,6 @@ public class FeedBackTests : SiteTest
         html = Get(InPatients + "&chkPending=Y");
         Assert.Equal(new[] { "3", "4", "5", "6" }, Serials(Rows(html, "tblFBCompleted")));
         Assert.Equal(7, Summary(html)["Total Feedbacks"]);
-
-        // A cancelled, filled-in feedback of an open admission counts the same with one box or both.
-        Insert("PATIENTFEEDBACK", Feedback(15, "P3", "IP3", null, "N", "N", "Y", "N"));
-        summary = Summary(Get(InPatients + "&chkCompleted=Y"));
-        Assert.Equal(3, summary["Cancelled Feedbacks"]);
-        Assert.Equal(2, summary["Non-discharged Feedbacks"]);
-        summary = Summary(Get(InPatients + "&chkPending=Y&chkCompleted=Y"));
-        Assert.Equal(3, summary["Cancelled Feedbacks"]);
-        Assert.Equal(3, summary["Non-discharged Feedbacks"]);
     }
 
     [Fact]

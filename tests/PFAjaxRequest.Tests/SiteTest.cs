@@ -76,7 +76,7 @@ public abstract class SiteTest
             Feedback(14, "P1", "IP1", null, "Y", "N", "Y", "N"));
     }
 
-    protected static object[] Feedback(int serial, string patient, string admission, string visit, string pending, string verified, string cancelled, string closed)
+    static object[] Feedback(int serial, string patient, string admission, string visit, string pending, string verified, string cancelled, string closed)
     {
         return Row(serial, patient, admission, visit, serial == 1 ? 1 : 2, admission == null ? "OP" : "IP", pending, verified, cancelled, closed, D("11/03/2024"), D("12/03/2024"));
     }
