@@ -52,15 +52,9 @@ public partial class PFAjaxRequest : System.Web.UI.Page, System.Web.SessionState
             {
                 DtTo = DtFrom;
             }
-            OutPatientBLL OutPatientDtc = null;
-            OutPatientDtc = new OutPatientBLL();
-            AppointmentBLL appointment = new AppointmentBLL();
             PatientFeedBackBLL PFeedBack = new PatientFeedBackBLL();
             SettingsBLL s = new SettingsBLL();
             HospitalSettingsDto hsett = new HospitalSettingsDto();
-            ReferenceBLL Refer = new ReferenceBLL();
-            InvestigationBLL InvsBLLDtc = new InvestigationBLL();
-            DoctorBLL docBLLDtc = new DoctorBLL();
 
             // The pending list is requested with the status prefixed by "P", e.g. Status "All"
             // becomes "PAll"; the completed list further down passes Status unprefixed.

@@ -77,12 +77,6 @@ public partial class PFAjaxRequest : System.Web.UI.Page, IRequiresSessionState
         GenFunction GeneFun = new GenFunction();
         Cylaza.Mediware.CAS.Domain.SettingsBLL objSett = new SettingsBLL();
         Cylaza.Mediware.CAS.Core.HospitalSettingsDto HosptSettDto = new Cylaza.Mediware.CAS.Core.HospitalSettingsDto();
-        Cylaza.Mediware.CAS.Domain.ReferenceBLL refBLL = new Cylaza.Mediware.CAS.Domain.ReferenceBLL();
-        Cylaza.Mediware.CAS.Domain.OutPatientBLL objOPMaster = new Cylaza.Mediware.CAS.Domain.OutPatientBLL();
-        Cylaza.Mediware.CAS.Domain.InvestigationBLL invBll = new Cylaza.Mediware.CAS.Domain.InvestigationBLL();
-        Cylaza.Mediware.CAS.Domain.AppointmentBLL appBLL = new Cylaza.Mediware.CAS.Domain.AppointmentBLL();
-        Cylaza.Mediware.CAS.Domain.DoctorBLL doctBLL = new Cylaza.Mediware.CAS.Domain.DoctorBLL();
-        Cylaza.Mediware.CAS.Domain.InPatientBLL objIPMaster = new Cylaza.Mediware.CAS.Domain.InPatientBLL();
         Cylaza.Mediware.CAS.Domain.PatientFeedBackBLL pfBLL = new Cylaza.Mediware.CAS.Domain.PatientFeedBackBLL();
         try
         {
