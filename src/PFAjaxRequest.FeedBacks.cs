@@ -588,18 +588,16 @@ public partial class PFAjaxRequest : System.Web.UI.Page, System.Web.SessionState
             _with1.AppendLine(" </div>");
             //Ends Here
 
-            int OPpending = 0;
+            int NonDischargedCount = 0;
 
 
             //  Start Summary
 
 
-            int WaitingCount = 0;
-            int newitem = 0;
-            string OldDocName = "";
+            int RegularCount = 0;
+            int RegularTotal = 0;
             DataTable AllFB = new DataTable();
-            int CancelFeedBack = 0;
-            CancelFeedBack = 0;
+            int NonDischargedTotal = 0;
             // The summary re-queries with its own filters: AllFB has no status filter,
             // PendingFeedBack is reloaded with "PAll" whatever Status was passed, and the two
             // "NoFilter" lists carry the non-discharged rows. The counts therefore do not follow
@@ -616,138 +614,137 @@ public partial class PFAjaxRequest : System.Web.UI.Page, System.Web.SessionState
             _with1.AppendLine("      <!-- Summary Values and Notes -->                               ");
             _with1.AppendLine("     <div class='SummaryMain'>                                        ");
 
-            // For each summary figure, WaitingCount holds the count from the regular list and
-            // OPpending the count from the non-discharged list when the matching checkbox is
-            // ticked; the figure shown is their sum.
+            // For each summary figure, RegularCount holds the count from the regular list and
+            // NonDischargedCount the count from the non-discharged list when the matching
+            // checkbox is ticked; the figure shown is their sum.
             if (chkPending == "Y" & Type == "I" == true)
             {
-                OPpending = PendingFeedBackALL.Select("[fb_CancStatus]='N' AND [fb_ClosedStatus]='N'  AND [rights]='true'").Count();
-                WaitingCount = PendingFeedBack.Select("[fb_CancStatus]='N' AND [fb_ClosedStatus]='N' AND [rights]='true'").Count();
+                NonDischargedCount = PendingFeedBackALL.Select("[fb_CancStatus]='N' AND [fb_ClosedStatus]='N'  AND [rights]='true'").Count();
+                RegularCount = PendingFeedBack.Select("[fb_CancStatus]='N' AND [fb_ClosedStatus]='N' AND [rights]='true'").Count();
             }
             else
             {
-                WaitingCount = PendingFeedBack.Select("[fb_CancStatus]='N' AND [fb_ClosedStatus]='N'  AND [rights]='true'").Count();
+                RegularCount = PendingFeedBack.Select("[fb_CancStatus]='N' AND [fb_ClosedStatus]='N'  AND [rights]='true'").Count();
             }
 
-            // newitem gathers the regular counts of every category, and CancelFeedBack, despite
-            // its name, gathers the non-discharged counts; the total at the end adds the two.
-            newitem = newitem + WaitingCount;
+            // RegularTotal gathers the regular counts of every category, and NonDischargedTotal
+            // the non-discharged counts; the total at the end adds the two.
+            RegularTotal = RegularTotal + RegularCount;
 
-            _with1.AppendLine("     \t<div  class='SummaryCount'>" + (WaitingCount + OPpending) + "</div>");
+            _with1.AppendLine("     \t<div  class='SummaryCount'>" + (RegularCount + NonDischargedCount) + "</div>");
             _with1.AppendLine("         <div class='SummaryNote'>Pending Feedbacks</div>");
             _with1.AppendLine("     </div>");
-            WaitingCount = 0;
-            // The non-discharged part of every category is also added into CancelFeedBack, which
-            // becomes the "Non-discharged Feedbacks" figure.
-            CancelFeedBack = CancelFeedBack + OPpending;
-            OPpending = 0;
+            RegularCount = 0;
+            // The non-discharged part of every category is also added into NonDischargedTotal,
+            // which becomes the "Non-discharged Feedbacks" figure.
+            NonDischargedTotal = NonDischargedTotal + NonDischargedCount;
+            NonDischargedCount = 0;
             if (chkCompleted == "Y" & Type == "I" == true)
             {
                 // Verified means fb_ActionStatus 'Y', neither cancelled nor closed; the regular
                 // count is taken from the unfiltered AllFB list.
-                OPpending = CompletedFeedBack.Select("[fb_ActionStatus]='Y' AND [fb_CancStatus]='N' AND [fb_ClosedStatus]='N'").Count();
-                WaitingCount = AllFB.Select("[fb_ActionStatus]='Y' AND [fb_CancStatus]='N' AND [fb_ClosedStatus]='N'").Count();
+                NonDischargedCount = CompletedFeedBack.Select("[fb_ActionStatus]='Y' AND [fb_CancStatus]='N' AND [fb_ClosedStatus]='N'").Count();
+                RegularCount = AllFB.Select("[fb_ActionStatus]='Y' AND [fb_CancStatus]='N' AND [fb_ClosedStatus]='N'").Count();
             }
             else
             {
-                WaitingCount = AllFB.Select("[fb_ActionStatus]='Y' AND [fb_CancStatus]='N' AND [fb_ClosedStatus]='N'").Count();
+                RegularCount = AllFB.Select("[fb_ActionStatus]='Y' AND [fb_CancStatus]='N' AND [fb_ClosedStatus]='N'").Count();
             }
 
-            newitem = newitem + WaitingCount;
+            RegularTotal = RegularTotal + RegularCount;
             _with1.AppendLine("     <div class='SummaryMain'>                                        ");
-            _with1.AppendLine("     \t<div  class='SummaryCount'>" + (WaitingCount + OPpending) + "</div>");
+            _with1.AppendLine("     \t<div  class='SummaryCount'>" + (RegularCount + NonDischargedCount) + "</div>");
             _with1.AppendLine("         <div class='SummaryNote'>Verified Feedbacks</div> ");
             _with1.AppendLine("     </div>");
 
-            CancelFeedBack = CancelFeedBack + OPpending;
-            OPpending = 0;
+            NonDischargedTotal = NonDischargedTotal + NonDischargedCount;
+            NonDischargedCount = 0;
             if (chkCompleted == "Y" & Type == "I" == true)
             {
                 // Unverified also requires fb_PendStatus 'N', matching the rule that rows still
                 // pending are not listed in the verification table.
-                OPpending = CompletedFeedBack.Select("[fb_ActionStatus]='N' AND [fb_PendStatus]='N' AND [fb_CancStatus]='N' AND [fb_ClosedStatus]='N'").Count();
-                WaitingCount = AllFB.Select("[fb_ActionStatus]='N' AND [fb_PendStatus]='N' AND [fb_CancStatus]='N' AND [fb_ClosedStatus]='N'").Count();
+                NonDischargedCount = CompletedFeedBack.Select("[fb_ActionStatus]='N' AND [fb_PendStatus]='N' AND [fb_CancStatus]='N' AND [fb_ClosedStatus]='N'").Count();
+                RegularCount = AllFB.Select("[fb_ActionStatus]='N' AND [fb_PendStatus]='N' AND [fb_CancStatus]='N' AND [fb_ClosedStatus]='N'").Count();
             }
             else
             {
-                WaitingCount = AllFB.Select("[fb_ActionStatus]='N' AND [fb_PendStatus]='N' AND [fb_CancStatus]='N' AND [fb_ClosedStatus]='N'").Count();
+                RegularCount = AllFB.Select("[fb_ActionStatus]='N' AND [fb_PendStatus]='N' AND [fb_CancStatus]='N' AND [fb_ClosedStatus]='N'").Count();
             }
 
-            newitem = newitem + WaitingCount;
+            RegularTotal = RegularTotal + RegularCount;
             _with1.AppendLine("      <div class='SummaryMain'>                                       ");
-            _with1.AppendLine("     \t<div   class='SummaryCount'>" + (WaitingCount + OPpending) + "</div> ");
+            _with1.AppendLine("     \t<div   class='SummaryCount'>" + (RegularCount + NonDischargedCount) + "</div> ");
             _with1.AppendLine("         <div class='SummaryNote'>Unverified Feedbacks</div>");
             _with1.AppendLine("     </div>  ");
 
-            CancelFeedBack = CancelFeedBack + OPpending;
-            OPpending = 0;
+            NonDischargedTotal = NonDischargedTotal + NonDischargedCount;
+            NonDischargedCount = 0;
 
             // With both boxes ticked the non-discharged cancelled count adds the rows from both
             // lists, as the closed figure below does.
             if (chkCompleted == "Y" & chkPending == "Y" & Type == "I" == true)
             {
-                OPpending = CompletedFeedBack.Select("[fb_CancStatus]='Y' AND [fb_PendStatus]='N' AND [fb_ClosedStatus]='N'").Count() + PendingFeedBackALL.Select("[fb_CancStatus]='Y'  AND [fb_ClosedStatus]='N'  AND [rights]='true'").Count();
+                NonDischargedCount = CompletedFeedBack.Select("[fb_CancStatus]='Y' AND [fb_PendStatus]='N' AND [fb_ClosedStatus]='N'").Count() + PendingFeedBackALL.Select("[fb_CancStatus]='Y'  AND [fb_ClosedStatus]='N'  AND [rights]='true'").Count();
             }
             else if (chkPending == "Y" & Type == "I" == true)
             {
-                OPpending = PendingFeedBackALL.Select("[fb_CancStatus]='Y'  AND [fb_ClosedStatus]='N'  AND [rights]='true'").Count();
+                NonDischargedCount = PendingFeedBackALL.Select("[fb_CancStatus]='Y'  AND [fb_ClosedStatus]='N'  AND [rights]='true'").Count();
             }
             else if (chkCompleted == "Y" & Type == "I" == true)
             {
-                OPpending = CompletedFeedBack.Select("[fb_CancStatus]='Y' AND [fb_PendStatus]='N' AND [fb_ClosedStatus]='N'").Count();
+                NonDischargedCount = CompletedFeedBack.Select("[fb_CancStatus]='Y' AND [fb_PendStatus]='N' AND [fb_ClosedStatus]='N'").Count();
             }
 
             // Cancelled is added up from two lists: the non-pending cancelled rows in AllFB plus
             // the cancelled rows with rights in the pending list.
-            WaitingCount = AllFB.Select("[fb_CancStatus]='Y' AND [fb_PendStatus]='N' AND [fb_ClosedStatus]='N'").Count() + PendingFeedBack.Select("[fb_CancStatus]='Y' AND [fb_ClosedStatus]='N'  AND [rights]='true'").Count();
-            newitem = newitem + WaitingCount;
+            RegularCount = AllFB.Select("[fb_CancStatus]='Y' AND [fb_PendStatus]='N' AND [fb_ClosedStatus]='N'").Count() + PendingFeedBack.Select("[fb_CancStatus]='Y' AND [fb_ClosedStatus]='N'  AND [rights]='true'").Count();
+            RegularTotal = RegularTotal + RegularCount;
             _with1.AppendLine("     <div class='SummaryMain'>                                        ");
-            _with1.AppendLine("     \t<div  class='SummaryCount'>" + (WaitingCount + OPpending) + "</div>");
+            _with1.AppendLine("     \t<div  class='SummaryCount'>" + (RegularCount + NonDischargedCount) + "</div>");
             _with1.AppendLine("         <div class='SummaryNote'>Cancelled Feedbacks </div> ");
             _with1.AppendLine("     </div> ");
-            CancelFeedBack = CancelFeedBack + OPpending;
-            OPpending = 0;
+            NonDischargedTotal = NonDischargedTotal + NonDischargedCount;
+            NonDischargedCount = 0;
             if (chkCompleted == "Y" & chkPending == "Y" & Type == "I" == true)
             {
                 // With both boxes ticked the closed count adds the non-discharged rows from both
                 // lists, like the cancelled figure above.
-                OPpending = CompletedFeedBack.Select("[fb_ClosedStatus]='Y' AND [fb_PendStatus]='N'").Count() + PendingFeedBackALL.Select("[fb_ClosedStatus]='Y'  AND [rights]='true'").Count();
+                NonDischargedCount = CompletedFeedBack.Select("[fb_ClosedStatus]='Y' AND [fb_PendStatus]='N'").Count() + PendingFeedBackALL.Select("[fb_ClosedStatus]='Y'  AND [rights]='true'").Count();
             }
             else if (chkPending == "Y" & Type == "I" == true)
             {
-                OPpending = PendingFeedBackALL.Select("[fb_ClosedStatus]='Y'  AND [rights]='true'").Count();
+                NonDischargedCount = PendingFeedBackALL.Select("[fb_ClosedStatus]='Y'  AND [rights]='true'").Count();
             }
             else if (chkCompleted == "Y" & Type == "I" == true)
             {
-                OPpending = CompletedFeedBack.Select("[fb_ClosedStatus]='Y' AND [fb_PendStatus]='N'").Count();
+                NonDischargedCount = CompletedFeedBack.Select("[fb_ClosedStatus]='Y' AND [fb_PendStatus]='N'").Count();
             }
 
             // Closed is added up from two lists in the same way as cancelled: non-pending closed
             // rows in AllFB plus closed rows with rights in the pending list.
-            WaitingCount = AllFB.Select("[fb_ClosedStatus]='Y' AND [fb_PendStatus]='N'").Count() + PendingFeedBack.Select("[fb_ClosedStatus]='Y'  AND [rights]='true'").Count();
-            newitem = newitem + WaitingCount;
+            RegularCount = AllFB.Select("[fb_ClosedStatus]='Y' AND [fb_PendStatus]='N'").Count() + PendingFeedBack.Select("[fb_ClosedStatus]='Y'  AND [rights]='true'").Count();
+            RegularTotal = RegularTotal + RegularCount;
             _with1.AppendLine("     <div class='SummaryMain'>                                        ");
-            _with1.AppendLine("     \t<div  class='SummaryCount'>" + (WaitingCount + OPpending) + "</div>");
+            _with1.AppendLine("     \t<div  class='SummaryCount'>" + (RegularCount + NonDischargedCount) + "</div>");
             _with1.AppendLine("         <div class='SummaryNote'>Closed Feedbacks</div>  ");
             _with1.AppendLine("     </div> ");
-            CancelFeedBack = CancelFeedBack + OPpending;
+            NonDischargedTotal = NonDischargedTotal + NonDischargedCount;
             // The non-discharged figure is shown only for in-patients; for out-patients
-            // CancelFeedBack can still be non-zero only if a checkbox came in as "Y", and the
+            // NonDischargedTotal can still be non-zero only if a checkbox came in as "Y", and the
             // total would still include it.
             if (Type == "I")
             {
                 _with1.AppendLine("     <div class='SummaryMain'>                                        ");
-                _with1.AppendLine("     \t<div  class='SummaryCount' style='background-color:#267397'>" + CancelFeedBack + "</div>");
+                _with1.AppendLine("     \t<div  class='SummaryCount' style='background-color:#267397'>" + NonDischargedTotal + "</div>");
                 _with1.AppendLine("         <div class='SummaryNote'>Non-discharged Feedbacks</div>  ");
                 _with1.AppendLine("     </div> ");
             }
 
 
-            // The regular total goes through a string and back to an int before the non-discharged
-            // counts are added, e.g. newitem 12 and CancelFeedBack 3 show a total of 15.
-            OldDocName = newitem.ToString();
+            // The non-discharged counts are added to the regular total, e.g. RegularTotal 12 and
+            // NonDischargedTotal 3 show a total of 15.
             _with1.AppendLine("     <div class='SummaryMain'>                                        ");
-            _with1.AppendLine("     \t<div class='SummaryCount'>" + (Convert.ToInt32(OldDocName) + CancelFeedBack) + "</div>");
+            _with1.AppendLine("     \t<div class='SummaryCount'>" + (RegularTotal + NonDischargedTotal) + "</div>");
             _with1.AppendLine("         <div class='SummaryNote'><b class='DocName'>Total Feedbacks</b></div> ");
             _with1.AppendLine("     </div>");
 
