@@ -175,7 +175,7 @@ public partial class PFAjaxRequest : System.Web.UI.Page, System.Web.SessionState
                     // both render as "Mr. ".
                     _with1.AppendLine(HttpUtility.HtmlEncode(drs["fb_AliasName"].ToString().Replace(".", "")) + ". " + HttpUtility.HtmlEncode(drs["fb_PtName"]) + "");
                     // The "D" badge marks patients who already have a discharge date.
-                    if (Type == "I" && Information.IsDBNull(drs["fb_DiscDate"]) == false)
+                    if (Type == "I" && !Information.IsDBNull(drs["fb_DiscDate"]))
                     {
                         _with1.AppendLine("<span class='UserName span1' >D</span>");
                     }
@@ -278,7 +278,7 @@ public partial class PFAjaxRequest : System.Web.UI.Page, System.Web.SessionState
                     // The attach button is hidden for closed or cancelled feedbacks and for rows
                     // without rights; the single "|" evaluates every comparison, which is harmless
                     // here since none has side effects.
-                    if ((drs["fb_ClosedStatus"].ToString() == "Y" | drs["fb_CancStatus"].ToString() == "Y" | drs["rights"].ToString() == "false") == true)
+                    if (drs["fb_ClosedStatus"].ToString() == "Y" | drs["fb_CancStatus"].ToString() == "Y" | drs["rights"].ToString() == "false")
                     {
                         _with1.AppendLine("<td></td>");
                     }
@@ -289,7 +289,7 @@ public partial class PFAjaxRequest : System.Web.UI.Page, System.Web.SessionState
 
                     // A cancelled but not closed feedback gets a revert button in place of the
                     // cancel button, so cancelling can be undone until the feedback is closed.
-                    if ((drs["fb_ClosedStatus"].ToString() == "Y" | drs["rights"].ToString() == "false") == true)
+                    if (drs["fb_ClosedStatus"].ToString() == "Y" | drs["rights"].ToString() == "false")
                     {
                         _with1.AppendLine("<td></td>");
                     }
@@ -438,7 +438,7 @@ public partial class PFAjaxRequest : System.Web.UI.Page, System.Web.SessionState
                         }
 
                         _with1.AppendLine(HttpUtility.HtmlEncode(drs["fb_AliasName"].ToString().Replace(".", "")) + ". " + HttpUtility.HtmlEncode(drs["fb_PtName"]) + "");
-                        if (Type == "I" && Information.IsDBNull(drs["fb_DiscDate"]) == false)
+                        if (Type == "I" && !Information.IsDBNull(drs["fb_DiscDate"]))
                         {
                             _with1.AppendLine("<span class='UserName span1' >D</span>");
                         }
@@ -533,7 +533,7 @@ public partial class PFAjaxRequest : System.Web.UI.Page, System.Web.SessionState
 
 
                         _with1.AppendLine("<td style='white-space:initial;width:2%;'><img src='../Img/Clear.png' style='display:none' class='PLink' " + CANCELSTATUS + " title='Cancel Patient Feedback'></td>");
-                        if ((drs["fb_ClosedStatus"].ToString() == "Y" | drs["fb_CancStatus"].ToString() == "Y" | drs["rights"].ToString() == "false") == true)
+                        if (drs["fb_ClosedStatus"].ToString() == "Y" | drs["fb_CancStatus"].ToString() == "Y" | drs["rights"].ToString() == "false")
                         {
                             _with1.AppendLine("<td style='width:5%;'></td>");
                         }
@@ -543,7 +543,7 @@ public partial class PFAjaxRequest : System.Web.UI.Page, System.Web.SessionState
                         }
 
                         _with1.AppendLine("        <td style=''>&nbsp</td>");
-                        if ((drs["fb_ClosedStatus"].ToString() == "Y" | drs["rights"].ToString() == "false") == true)
+                        if (drs["fb_ClosedStatus"].ToString() == "Y" | drs["rights"].ToString() == "false")
                         {
                             _with1.AppendLine("<td style='width:5%;'></td>");
                         }
@@ -617,7 +617,7 @@ public partial class PFAjaxRequest : System.Web.UI.Page, System.Web.SessionState
             // For each summary figure, RegularCount holds the count from the regular list and
             // NonDischargedCount the count from the non-discharged list when the matching
             // checkbox is ticked; the figure shown is their sum.
-            if (chkPending == "Y" & Type == "I" == true)
+            if (chkPending == "Y" & Type == "I")
             {
                 NonDischargedCount = PendingFeedBackALL.Select("[fb_CancStatus]='N' AND [fb_ClosedStatus]='N'  AND [rights]='true'").Count();
                 RegularCount = PendingFeedBack.Select("[fb_CancStatus]='N' AND [fb_ClosedStatus]='N' AND [rights]='true'").Count();
@@ -639,7 +639,7 @@ public partial class PFAjaxRequest : System.Web.UI.Page, System.Web.SessionState
             // which becomes the "Non-discharged Feedbacks" figure.
             NonDischargedTotal = NonDischargedTotal + NonDischargedCount;
             NonDischargedCount = 0;
-            if (chkCompleted == "Y" & Type == "I" == true)
+            if (chkCompleted == "Y" & Type == "I")
             {
                 // Verified means fb_ActionStatus 'Y', neither cancelled nor closed; the regular
                 // count is taken from the unfiltered AllFB list.
@@ -659,7 +659,7 @@ public partial class PFAjaxRequest : System.Web.UI.Page, System.Web.SessionState
 
             NonDischargedTotal = NonDischargedTotal + NonDischargedCount;
             NonDischargedCount = 0;
-            if (chkCompleted == "Y" & Type == "I" == true)
+            if (chkCompleted == "Y" & Type == "I")
             {
                 // Unverified also requires fb_PendStatus 'N', matching the rule that rows still
                 // pending are not listed in the verification table.
@@ -682,15 +682,15 @@ public partial class PFAjaxRequest : System.Web.UI.Page, System.Web.SessionState
 
             // With both boxes ticked the non-discharged cancelled count adds the rows from both
             // lists, as the closed figure below does.
-            if (chkCompleted == "Y" & chkPending == "Y" & Type == "I" == true)
+            if (chkCompleted == "Y" & chkPending == "Y" & Type == "I")
             {
                 NonDischargedCount = CompletedFeedBack.Select("[fb_CancStatus]='Y' AND [fb_PendStatus]='N' AND [fb_ClosedStatus]='N'").Count() + PendingFeedBackALL.Select("[fb_CancStatus]='Y'  AND [fb_ClosedStatus]='N'  AND [rights]='true'").Count();
             }
-            else if (chkPending == "Y" & Type == "I" == true)
+            else if (chkPending == "Y" & Type == "I")
             {
                 NonDischargedCount = PendingFeedBackALL.Select("[fb_CancStatus]='Y'  AND [fb_ClosedStatus]='N'  AND [rights]='true'").Count();
             }
-            else if (chkCompleted == "Y" & Type == "I" == true)
+            else if (chkCompleted == "Y" & Type == "I")
             {
                 NonDischargedCount = CompletedFeedBack.Select("[fb_CancStatus]='Y' AND [fb_PendStatus]='N' AND [fb_ClosedStatus]='N'").Count();
             }
@@ -705,17 +705,17 @@ public partial class PFAjaxRequest : System.Web.UI.Page, System.Web.SessionState
             _with1.AppendLine("     </div> ");
             NonDischargedTotal = NonDischargedTotal + NonDischargedCount;
             NonDischargedCount = 0;
-            if (chkCompleted == "Y" & chkPending == "Y" & Type == "I" == true)
+            if (chkCompleted == "Y" & chkPending == "Y" & Type == "I")
             {
                 // With both boxes ticked the closed count adds the non-discharged rows from both
                 // lists, like the cancelled figure above.
                 NonDischargedCount = CompletedFeedBack.Select("[fb_ClosedStatus]='Y' AND [fb_PendStatus]='N'").Count() + PendingFeedBackALL.Select("[fb_ClosedStatus]='Y'  AND [rights]='true'").Count();
             }
-            else if (chkPending == "Y" & Type == "I" == true)
+            else if (chkPending == "Y" & Type == "I")
             {
                 NonDischargedCount = PendingFeedBackALL.Select("[fb_ClosedStatus]='Y'  AND [rights]='true'").Count();
             }
-            else if (chkCompleted == "Y" & Type == "I" == true)
+            else if (chkCompleted == "Y" & Type == "I")
             {
                 NonDischargedCount = CompletedFeedBack.Select("[fb_ClosedStatus]='Y' AND [fb_PendStatus]='N'").Count();
             }
