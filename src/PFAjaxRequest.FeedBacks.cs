@@ -53,7 +53,7 @@ public partial class PFAjaxRequest : System.Web.UI.Page, System.Web.SessionState
                 DtTo = DtFrom;
             }
             PatientFeedBackBLL PFeedBack = new PatientFeedBackBLL();
-            SettingsBLL s = new SettingsBLL();
+            SettingsBLL objSett = new SettingsBLL();
             HospitalSettingsDto hsett = new HospitalSettingsDto();
 
             // The pending list is requested with the status prefixed by "P", e.g. Status "All"
@@ -63,7 +63,7 @@ public partial class PFAjaxRequest : System.Web.UI.Page, System.Web.SessionState
             // so it yields non-discharged admissions; it is only shown when the in-patient
             // checkbox is ticked, but it is always fetched.
             PendingFeedBackALL = PFeedBack.GetFeedBackList(Session["UserCode"].ToString(), DtFrom, DtTo, Type, "P" + Status, "", "NoFilter", " A.DISC_DATE is null");
-            hsett = s.GetHospitalSettings();
+            hsett = objSett.GetHospitalSettings();
 
             var _with1 = new StringBuilder();
 
@@ -759,8 +759,7 @@ public partial class PFAjaxRequest : System.Web.UI.Page, System.Web.SessionState
         {
 
             // The log entry holds the method name, the exception message and the raw request URL.
-            GenFunction D = new GenFunction();
-            D.AddToLogFile("Method : " + System.Reflection.MethodBase.GetCurrentMethod().Name + " , Exception: " + ex.Message + " Exception Path : " + HttpContext.Current.Request.RawUrl, ex, "",
+            new GenFunction().AddToLogFile("Method : " + System.Reflection.MethodBase.GetCurrentMethod().Name + " , Exception: " + ex.Message + " Exception Path : " + HttpContext.Current.Request.RawUrl, ex, "",
             "");
         }
     }

@@ -630,16 +630,16 @@ public partial class PFAjaxRequest : System.Web.UI.Page, IRequiresSessionState
                             strBill.AppendLine("<td style='white-space:initial;'><img src='" + HosptSettDto.WebImagePath + "/PatientPhoto/" + EncodeHtml(dr["PatientPhoto"]) + "' style='width:20px;vertical-align: bottom;' id='imgPatient'/>");
 
                         strBill.AppendLine(EncodeHtml(dr["PatientName"]) + "</td>");
-                        string yrDet1 = "";
+                        string yrDet = "";
                         if (!Information.IsDBNull(dr["PTN_YEARAGE"]) && Convert.ToDouble(dr["PTN_YEARAGE"]) > 0)
-                            yrDet1 = "<span style='color:orangered;'>" + dr["PTN_YEARAGE"] + "</span>" + "Y ";
+                            yrDet = "<span style='color:orangered;'>" + dr["PTN_YEARAGE"] + "</span>" + "Y ";
 
                         if (!Information.IsDBNull(dr["PTN_MONTHAGE"]) && Convert.ToDouble(dr["PTN_MONTHAGE"]) > 0)
-                            yrDet1 = yrDet1 + "<span style='color:orangered;'>" + dr["PTN_MONTHAGE"] + "</span>" + "M ";
+                            yrDet = yrDet + "<span style='color:orangered;'>" + dr["PTN_MONTHAGE"] + "</span>" + "M ";
 
                         if (!Information.IsDBNull(dr["PTN_DAYAGE"]) && Convert.ToDouble(dr["PTN_DAYAGE"]) > 0)
-                            yrDet1 = yrDet1 + "<span style='color:orangered;'>" + dr["PTN_DAYAGE"] + "</span>" + "D";
-                        strBill.AppendLine("<td style='white-space:initial;'>" + yrDet1 + " / " + GetGender(dr["PTC_SEX"].ToString()) + "</td>");
+                            yrDet = yrDet + "<span style='color:orangered;'>" + dr["PTN_DAYAGE"] + "</span>" + "D";
+                        strBill.AppendLine("<td style='white-space:initial;'>" + yrDet + " / " + GetGender(dr["PTC_SEX"].ToString()) + "</td>");
                         strBill.AppendLine("<td style='white-space:initial;'>" + EncodeHtml(dr["IP_NO"]) + "</td>");
                         strBill.AppendLine("<td style='white-space:initial;'></td>");
                         strBill.AppendLine("<td style='white-space:initial;'>" + EncodeHtml(dr["BedNo"]) + "</td>");
@@ -661,13 +661,13 @@ public partial class PFAjaxRequest : System.Web.UI.Page, IRequiresSessionState
 
             #region Dashboard Summary
             int TotalPatient = 0;
-            DataTable dataTable = new DataTable();
-            DataTable dataTableAll = new DataTable();
+            DataTable dtFeedBack = new DataTable();
+            DataTable dtPendingFeedBack = new DataTable();
             // Both summary tables use the same FDate, TDate and Type as the list above. For "D",
             // the list only looks at FDate, but the summary still spans FDate to TDate. A missing
             // UserCode makes ToString throw, and the catch below swallows it.
-            dataTable = pfBLL.GetFeedBackList(Session["UserCode"].ToString(), FDate, TDate, Type, "", "", "", "");
-            dataTableAll = pfBLL.GetFeedBackList(Session["UserCode"].ToString(), FDate, TDate, Type, "PAll", "", "", "");
+            dtFeedBack = pfBLL.GetFeedBackList(Session["UserCode"].ToString(), FDate, TDate, Type, "", "", "", "");
+            dtPendingFeedBack = pfBLL.GetFeedBackList(Session["UserCode"].ToString(), FDate, TDate, Type, "PAll", "", "", "");
 
             strBill.AppendLine("         <div id='DivRightSummary' class='LGShadow' style='top; 101px;' >                  ");
             strBill.AppendLine("       <div id='DivSummaryCap' style=''>  ");
@@ -683,7 +683,7 @@ public partial class PFAjaxRequest : System.Web.UI.Page, IRequiresSessionState
             // Pending counts from the "PAll" list, not the plain list. Every flag is compared with
             // the exact letters 'Y' and 'N', so a row whose flag is null matches none of the
             // filters and appears in no count.
-            CountVal = dataTableAll.Select("[fb_CancStatus]='N' AND [fb_ClosedStatus]='N'").Count();
+            CountVal = dtPendingFeedBack.Select("[fb_CancStatus]='N' AND [fb_ClosedStatus]='N'").Count();
             TotalPatient = TotalPatient + CountVal;
             strBill.AppendLine("     \t<div class='SummaryCount'>" + CountVal + "</div>");
             strBill.AppendLine("         <div class='SummaryNote'>Pending Feedbacks</div>          ");
@@ -691,15 +691,15 @@ public partial class PFAjaxRequest : System.Web.UI.Page, IRequiresSessionState
 
             // This is the same filter that produces the Verified count written below. The total
             // and the displayed number only agree while both expressions stay identical.
-            TotalPatient = TotalPatient + (dataTable.Select("[fb_ActionStatus]='Y' AND [fb_CancStatus]='N' AND [fb_ClosedStatus]='N'").Count());
+            TotalPatient = TotalPatient + (dtFeedBack.Select("[fb_ActionStatus]='Y' AND [fb_CancStatus]='N' AND [fb_ClosedStatus]='N'").Count());
 
             strBill.AppendLine("     <div class='SummaryMain'>                                        ");
 
-            strBill.AppendLine("     \t<div class='SummaryCount'>" + (dataTable.Select("[fb_ActionStatus]='Y' AND [fb_CancStatus]='N' AND [fb_ClosedStatus]='N'").Count()) + "</div>");
+            strBill.AppendLine("     \t<div class='SummaryCount'>" + (dtFeedBack.Select("[fb_ActionStatus]='Y' AND [fb_CancStatus]='N' AND [fb_ClosedStatus]='N'").Count()) + "</div>");
             strBill.AppendLine("         <div class='SummaryNote'>Verified Feedbacks</div>        ");
             strBill.AppendLine("     </div>");
 
-            CountVal = dataTable.Select("[fb_ActionStatus]='N' AND [fb_PendStatus]='N' AND [fb_CancStatus]='N' AND [fb_ClosedStatus]='N'").Count();
+            CountVal = dtFeedBack.Select("[fb_ActionStatus]='N' AND [fb_PendStatus]='N' AND [fb_CancStatus]='N' AND [fb_ClosedStatus]='N'").Count();
             TotalPatient = TotalPatient + CountVal;
 
             strBill.AppendLine("      <div class='SummaryMain'>                                       ");
@@ -710,8 +710,8 @@ public partial class PFAjaxRequest : System.Web.UI.Page, IRequiresSessionState
             // Cancelled merges two sources. It takes rows from the plain list that are cancelled,
             // not pending and not closed, and adds rows from the "PAll" list that are cancelled
             // and not closed. A feedback that appears in both tables is counted twice.
-            CountVal = dataTable.Select("[fb_CancStatus]='Y' AND [fb_PendStatus]='N' AND [fb_ClosedStatus]='N'").Count() +
-                   dataTableAll.Select("[fb_CancStatus]='Y' AND [fb_ClosedStatus]='N'").Count();
+            CountVal = dtFeedBack.Select("[fb_CancStatus]='Y' AND [fb_PendStatus]='N' AND [fb_ClosedStatus]='N'").Count() +
+                   dtPendingFeedBack.Select("[fb_CancStatus]='Y' AND [fb_ClosedStatus]='N'").Count();
 
             TotalPatient = TotalPatient + CountVal;
 
@@ -723,8 +723,8 @@ public partial class PFAjaxRequest : System.Web.UI.Page, IRequiresSessionState
             // Closed uses the same two-source pattern. It adds closed, non-pending rows of the
             // plain list to every closed row of the "PAll" list. Unlike the other counts, it does
             // not check the cancelled flag.
-            CountVal = dataTable.Select("[fb_ClosedStatus]='Y' AND [fb_PendStatus]='N'").Count() +
-                                dataTableAll.Select("[fb_ClosedStatus]='Y'").Count();
+            CountVal = dtFeedBack.Select("[fb_ClosedStatus]='Y' AND [fb_PendStatus]='N'").Count() +
+                                dtPendingFeedBack.Select("[fb_ClosedStatus]='Y'").Count();
 
             TotalPatient = TotalPatient + CountVal;
 
