@@ -139,7 +139,7 @@ public partial class PFAjaxRequest : System.Web.UI.Page, System.Web.SessionState
             int cnt = 0;
             string tlkup = null;
             string sTitle = "";
-            string CANCELSTATUS = "";
+            string DataAttributes = "";
             DataTable dtFilter = new DataTable();
             int n = 0;
             // The loop runs the row-rendering body once over PendingFeedBack and, only for
@@ -259,19 +259,19 @@ public partial class PFAjaxRequest : System.Web.UI.Page, System.Web.SessionState
                         _with1.AppendLine("<td style='white-space:initial;'><div class='Completed RowLegend'>Pending</div></td>");
                     }
 
-                    CANCELSTATUS = "";
+                    DataAttributes = "";
                     // These data- attributes carry the keys the client needs to act on the
                     // feedback; they are attached to a hidden image, so the cell only exists as a
                     // data holder.
-                    CANCELSTATUS = "data-ipno='" + HttpUtility.HtmlEncode(drs["fb_IpNo"]) + "' ";
-                    CANCELSTATUS = CANCELSTATUS + "data-ptno='" + HttpUtility.HtmlEncode(drs["fb_PtNo"]) + "' ";
-                    CANCELSTATUS = CANCELSTATUS + "data-formno='" + HttpUtility.HtmlEncode(drs["fb_formSlNo"]) + "' ";
-                    CANCELSTATUS = CANCELSTATUS + "data-fbslno='" + HttpUtility.HtmlEncode(drs["fb_pfbSlNo"]) + "' ";
-                    CANCELSTATUS = CANCELSTATUS + "data-fbDate='" + HttpUtility.HtmlEncode(drs["consultOrDischDate"]) + "' ";
-                    CANCELSTATUS = CANCELSTATUS + "data-editDate='" + HttpUtility.HtmlEncode(drs["fb_editDate"]) + "' ";
+                    DataAttributes = "data-ipno='" + HttpUtility.HtmlEncode(drs["fb_IpNo"]) + "' ";
+                    DataAttributes = DataAttributes + "data-ptno='" + HttpUtility.HtmlEncode(drs["fb_PtNo"]) + "' ";
+                    DataAttributes = DataAttributes + "data-formno='" + HttpUtility.HtmlEncode(drs["fb_formSlNo"]) + "' ";
+                    DataAttributes = DataAttributes + "data-fbslno='" + HttpUtility.HtmlEncode(drs["fb_pfbSlNo"]) + "' ";
+                    DataAttributes = DataAttributes + "data-fbDate='" + HttpUtility.HtmlEncode(drs["consultOrDischDate"]) + "' ";
+                    DataAttributes = DataAttributes + "data-editDate='" + HttpUtility.HtmlEncode(drs["fb_editDate"]) + "' ";
 
 
-                    _with1.AppendLine("<td style='white-space:initial;'><img src='../Img/Clear.png' style='display:none' class='PLink' " + CANCELSTATUS + " title='Cancel Patient Feedback'></td>");
+                    _with1.AppendLine("<td style='white-space:initial;'><img src='../Img/Clear.png' style='display:none' class='PLink' " + DataAttributes + " title='Cancel Patient Feedback'></td>");
 
 
 
@@ -305,7 +305,7 @@ public partial class PFAjaxRequest : System.Web.UI.Page, System.Web.SessionState
                         }
                     }
 
-                    CANCELSTATUS = "";
+                    DataAttributes = "";
                     _with1.AppendLine("</tr>");
                 }
                 // Leaves after the first pass unless the non-discharged in-patient rows were
@@ -409,7 +409,7 @@ public partial class PFAjaxRequest : System.Web.UI.Page, System.Web.SessionState
 
             dtFilter = CompletedFeedBack;
             n = 0;
-            CANCELSTATUS = "";
+            DataAttributes = "";
             while (true)
             {
                 // Unlike the pending table this one is not filtered on rights, only on
@@ -477,7 +477,7 @@ public partial class PFAjaxRequest : System.Web.UI.Page, System.Web.SessionState
                         _with1.AppendLine("        <td style=''>&nbsp</td>");
                         _with1.AppendLine("<td style= ''> " + HttpUtility.HtmlEncode(drs["feedbackDAte"]) + "</td>");
                         _with1.AppendLine("        <td style=''>&nbsp</td>");
-                        CANCELSTATUS = "";
+                        DataAttributes = "";
                         if (Type == "I")
                         {
                             _with1.AppendLine("<td style=''>" + HttpUtility.HtmlEncode(drs["fb_DiscDate"]) + "</td>");
@@ -525,14 +525,14 @@ public partial class PFAjaxRequest : System.Web.UI.Page, System.Web.SessionState
 
                         _with1.AppendLine("        <td style=''>&nbsp</td>");
 
-                        CANCELSTATUS = "data-ipno='" + HttpUtility.HtmlEncode(drs["fb_IpNo"]) + "' ";
-                        CANCELSTATUS = CANCELSTATUS + "data-ptno='" + HttpUtility.HtmlEncode(drs["fb_PtNo"]) + "' ";
-                        CANCELSTATUS = CANCELSTATUS + "data-formno='" + HttpUtility.HtmlEncode(drs["fb_formSlNo"]) + "' ";
-                        CANCELSTATUS = CANCELSTATUS + "data-fbslno='" + HttpUtility.HtmlEncode(drs["fb_pfbSlNo"]) + "' ";
-                        CANCELSTATUS = CANCELSTATUS + "data-fbDate='" + HttpUtility.HtmlEncode(drs["consultOrDischDate"]) + "' ";
+                        DataAttributes = "data-ipno='" + HttpUtility.HtmlEncode(drs["fb_IpNo"]) + "' ";
+                        DataAttributes = DataAttributes + "data-ptno='" + HttpUtility.HtmlEncode(drs["fb_PtNo"]) + "' ";
+                        DataAttributes = DataAttributes + "data-formno='" + HttpUtility.HtmlEncode(drs["fb_formSlNo"]) + "' ";
+                        DataAttributes = DataAttributes + "data-fbslno='" + HttpUtility.HtmlEncode(drs["fb_pfbSlNo"]) + "' ";
+                        DataAttributes = DataAttributes + "data-fbDate='" + HttpUtility.HtmlEncode(drs["consultOrDischDate"]) + "' ";
 
 
-                        _with1.AppendLine("<td style='white-space:initial;width:2%;'><img src='../Img/Clear.png' style='display:none' class='PLink' " + CANCELSTATUS + " title='Cancel Patient Feedback'></td>");
+                        _with1.AppendLine("<td style='white-space:initial;width:2%;'><img src='../Img/Clear.png' style='display:none' class='PLink' " + DataAttributes + " title='Cancel Patient Feedback'></td>");
                         if (drs["fb_ClosedStatus"].ToString() == "Y" | drs["fb_CancStatus"].ToString() == "Y" | drs["rights"].ToString() == "false")
                         {
                             _with1.AppendLine("<td style='width:5%;'></td>");
@@ -559,7 +559,7 @@ public partial class PFAjaxRequest : System.Web.UI.Page, System.Web.SessionState
                             }
                         }
 
-                        CANCELSTATUS = "";
+                        DataAttributes = "";
                         _with1.AppendLine("</tr>");
                     }
                 }
